@@ -1,6 +1,5 @@
 // Stand-in for the report engine's ReportDocument: it keeps the report file, logon and parameters,
 // and exports them as the lines of a plain one-page PDF. It reads no .rpt and queries no database.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -47,7 +46,7 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         public void ExportToDisk(ExportFormatType formatType, string fileName)
         {
-            Encoding winAnsi = Encoding.GetEncoding(1252);
+            // WinAnsi takes one byte a character, so lengths in characters are the PDF's byte offsets.
             var text = new StringBuilder("BT /F1 11 Tf 40 800 Td 14 TL");
             foreach (string line in Lines())
                 text.Append(" (" + line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") '");
@@ -57,23 +56,23 @@ namespace CrystalDecisions.CrystalReports.Engine
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
-                "<< /Length " + winAnsi.GetByteCount(text.ToString()) + " >>\nstream\n" + text + "\nendstream",
+                "<< /Length " + text.Length + " >>\nstream\n" + text + "\nendstream",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
             };
             var pdf = new StringBuilder("%PDF-1.4\n");
             var offsets = new List<int>();
             for (int i = 0; i < objects.Length; i++)
             {
-                offsets.Add(winAnsi.GetByteCount(pdf.ToString()));
+                offsets.Add(pdf.Length);
                 pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
             }
-            int xref = winAnsi.GetByteCount(pdf.ToString());
+            int xref = pdf.Length;
             pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
             foreach (int offset in offsets)
                 pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
             pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n")
                 .Append(xref).Append("\n%%EOF\n");
-            File.WriteAllBytes(fileName, winAnsi.GetBytes(pdf.ToString()));
+            File.WriteAllBytes(fileName, Encoding.GetEncoding(1252).GetBytes(pdf.ToString()));
         }
     }
 }
