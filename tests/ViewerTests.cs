@@ -109,6 +109,17 @@ public class ViewerTests : IDisposable
         Assert.Contains("(@Nombre_Agente = Juan Perez)", pdf);
         Assert.True(form.Visible);
         form.Close();
+
+        // Agent id 0 sets no parameters, but the report is still loaded and exported.
+        File.Delete(Pdf);
+        Show("report.rpt", "0", "", "A/0001", "3", "Empresa", "Juan Perez").Close();
+        Assert.Contains("(report.rpt)", File.ReadAllText(Pdf));
+
+        // With four arguments there is no company folder and no agent name.
+        string pdfWithoutCompany = Path.Combine(@"c:\zaltano_update\", "A_0001.PDF");
+        File.Delete(pdfWithoutCompany);
+        Show("report.rpt", "1234", "", "A/0001").Close();
+        Assert.Contains("(@Nombre_Agente = )", File.ReadAllText(pdfWithoutCompany));
     }
 
     [Fact]

@@ -83,7 +83,7 @@ namespace WindowsFormsApplication14
                 String subject = asunto;
 
                 System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
-                mail.From = new System.Net.Mail.MailAddress(from);
+                mail.From = new System.Net.Mail.MailAddress(from, nombreRemitente);
 
                 // The body is sent as HTML, so only CRLF pairs become line breaks; a lone \n stays
                 // as it is.
@@ -110,7 +110,8 @@ namespace WindowsFormsApplication14
                     smtpMail.Port = portSll;
                 smtpMail.UseDefaultCredentials = UseDefaultCredentials;
 
-                smtpMail.Credentials = new System.Net.NetworkCredential(smtpUser, smtpPassUser);
+                if (!UseDefaultCredentials)
+                    smtpMail.Credentials = new System.Net.NetworkCredential(smtpUser, smtpPassUser);
                 smtpMail.Send(mail);
                 return true;
             }
@@ -163,15 +164,14 @@ namespace WindowsFormsApplication14
                 if (isNumeric)
                 {
                     ReportDocument crystalReport1 = new ReportDocument();
-                    // A nonzero id needs at least seven arguments, since _args[6] is read without
-                    // a length check.
+                    crystalReport1.Load(rptName2);
+                    // A nonzero id sets the report's parameters; without [6] the agent name is empty.
                     if (value != 0)
                     {
-                        crystalReport1.Load(rptName2);
+                        crystalReport1.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["DbUsuario"],
+                            System.Configuration.ConfigurationManager.AppSettings["DbPassWord"]);
 
-                        crystalReport1.SetDatabaseLogon("DB_USER", "DB_PASSWORD");
-
-                        String nombreAgente = _args[6];
+                        String nombreAgente = _args.Length > 6 ? _args[6] : "";
 
                         crystalReport1.SetParameterValue("@Id_Empresa", EstaEmpresa);
                         crystalReport1.SetParameterValue("@Id_Agente_Asiento", value);
