@@ -70,47 +70,41 @@ namespace WindowsFormsApplication14
         /// failure, not the cause.
         /// </summary>
         private Boolean sendMailSMTP(String nombreRemitente, String emailRemitente,
-            String smtpServer, String smtpUser, String smtpPassUser, Boolean useSll, int portSll,
+            String smtpServer, String smtpUser, String smtpPassUser, Boolean useSsl, int portSsl,
             String emailDestinatario,
-            String asunto, String cuerpoMensaje, String archivoAdjunto, Boolean UseDefaultCredentials)
+            String asunto, String cuerpoMensaje, String archivoAdjunto, Boolean useDefaultCredentials)
         {
 
             try
             {
-                String from = emailRemitente;
-                String to = emailDestinatario;
-                String message = cuerpoMensaje;
-                String subject = asunto;
-
                 System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
-                mail.From = new System.Net.Mail.MailAddress(from, nombreRemitente);
+                mail.From = new System.Net.Mail.MailAddress(emailRemitente, nombreRemitente);
 
                 // The body is sent as HTML, so only CRLF pairs become line breaks; a lone \n stays
                 // as it is.
-                String msg = message.Replace("\r\n", "<br />");
-                mail.Body = msg;
+                mail.Body = cuerpoMensaje.Replace("\r\n", "<br />");
                 mail.IsBodyHtml = true;
 
-                char delimitador = Convert.ToChar(";");
+                char delimitador = ';';
                 // Recipients are separated by ';'. A trailing ';' gives an empty entry, which Add
                 // rejects, so the whole send fails.
-                foreach (string email in to.Split(delimitador))
+                foreach (string email in emailDestinatario.Split(delimitador))
                 {
                     mail.To.Add(email.Trim());
                 }
 
-                mail.Subject = subject;
+                mail.Subject = asunto;
                 mail.Attachments.Add(new System.Net.Mail.Attachment(archivoAdjunto));
 
                 System.Net.Mail.SmtpClient smtpMail = new System.Net.Mail.SmtpClient(smtpServer);
-                smtpMail.EnableSsl = useSll;
+                smtpMail.EnableSsl = useSsl;
                 // The port is only set when SSL is on; otherwise the client keeps its default
                 // port.
-                if (smtpMail.EnableSsl == true)
-                    smtpMail.Port = portSll;
-                smtpMail.UseDefaultCredentials = UseDefaultCredentials;
+                if (smtpMail.EnableSsl)
+                    smtpMail.Port = portSsl;
+                smtpMail.UseDefaultCredentials = useDefaultCredentials;
 
-                if (!UseDefaultCredentials)
+                if (!useDefaultCredentials)
                     smtpMail.Credentials = new System.Net.NetworkCredential(smtpUser, smtpPassUser);
                 smtpMail.Send(mail);
                 return true;
