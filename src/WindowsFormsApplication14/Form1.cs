@@ -144,9 +144,8 @@ namespace WindowsFormsApplication14
                 int value;
                 // If the second argument is not an integer, nothing is loaded or exported and the
                 // form stays open.
-                bool isNumeric = int.TryParse(_args[1].ToString(), out value);
+                bool isNumeric = int.TryParse(_args[1], out value);
                 String mailTo = "";
-                String asunto = "Comprobante Enviado";
                 String rptName2 = _args[0];
                 // Convert.ToInt16 throws when [4] is not a whole number between -32768 and 32767.
                 if (_args.Length > 5 )
@@ -198,7 +197,6 @@ namespace WindowsFormsApplication14
                             filename = _args[3];
                             filename = filename.Replace("/", "_");
                             NumeroFactura = _args[3];
-                            asunto = NumeroFactura;
 
                             String FirmaCC = String.Empty;
                             try
@@ -232,8 +230,6 @@ namespace WindowsFormsApplication14
                         crystalReport1.ExportToDisk(ExportFormatType.PortableDocFormat, tempFileName);
 
                         mailTo = _args[2];
-                        String attach;
-                        attach = tempFileName;
                         // With no recipient, the PDF is only exported, and the form stays open
                         // without closing.
                         if (mailTo != String.Empty)
@@ -245,7 +241,6 @@ namespace WindowsFormsApplication14
 
                                 #region Email
 
-                                bool send = false;
                                 String asuntoProg = System.Configuration.ConfigurationManager.AppSettings["Asunto"];
                                 String nombreRemitente = System.Configuration.ConfigurationManager.AppSettings["NombreRemitente"];
                                 String emailRemitente = System.Configuration.ConfigurationManager.AppSettings["EmailRemitente"];
@@ -287,14 +282,14 @@ namespace WindowsFormsApplication14
                                         + "\nmailTo:" + mailTo
                                         + "\nasunto:" + asuntoProg
                                         + "\ncuerpo:" + strAux
-                                        + "\nattach" + attach
+                                        + "\nattach" + tempFileName
                                         + "\n"
                                         );
 
                                     // The result is not checked. The form closes whether or not
                                     // the send succeeded.
-                                    send = sendMailSMTP(nombreRemitente, emailRemitente, smtpServer, smtpUsuario, smtpPass,
-                                         bUsaSSL, iPuertoSSL, mailTo, asuntoProg, strAux, attach, bUseDefaultCredentials);
+                                    sendMailSMTP(nombreRemitente, emailRemitente, smtpServer, smtpUsuario, smtpPass,
+                                         bUsaSSL, iPuertoSSL, mailTo, asuntoProg, strAux, tempFileName, bUseDefaultCredentials);
                                 }
 
                                 #endregion
