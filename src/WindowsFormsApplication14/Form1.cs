@@ -141,10 +141,10 @@ namespace WindowsFormsApplication14
                 if (_args.Length <= 1 )
                     return;
 
-                int value;
+                int idAgente;
                 // If the second argument is not an integer, nothing is loaded or exported and the
                 // form stays open.
-                bool isNumeric = int.TryParse(_args[1], out value);
+                bool isNumeric = int.TryParse(_args[1], out idAgente);
                 String mailTo = "";
                 String rptName2 = _args[0];
                 // Convert.ToInt16 throws when [4] is not a whole number between -32768 and 32767.
@@ -159,7 +159,7 @@ namespace WindowsFormsApplication14
                     ReportDocument crystalReport1 = new ReportDocument();
                     crystalReport1.Load(rptName2);
                     // A nonzero id sets the report's parameters; without [6] the agent name is empty.
-                    if (value != 0)
+                    if (idAgente != 0)
                     {
                         crystalReport1.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["DbUsuario"],
                             System.Configuration.ConfigurationManager.AppSettings["DbPassWord"]);
@@ -167,7 +167,7 @@ namespace WindowsFormsApplication14
                         String nombreAgente = _args.Length > 6 ? _args[6] : "";
 
                         crystalReport1.SetParameterValue("@Id_Empresa", EstaEmpresa);
-                        crystalReport1.SetParameterValue("@Id_Agente_Asiento", value);
+                        crystalReport1.SetParameterValue("@Id_Agente_Asiento", idAgente);
                         crystalReport1.SetParameterValue("@Desde", "01/01/2001");
                         // The statement runs from a fixed early start up to today, so it covers
                         // the whole account history.
@@ -191,7 +191,7 @@ namespace WindowsFormsApplication14
                         // The file name defaults to the agent id, e.g. "1234.PDF". With [3] given,
                         // "A/0001" becomes "A_0001.PDF", because '/' would be read as a folder
                         // separator.
-                        String filename = value.ToString();
+                        String filename = idAgente.ToString();
                         if (_args.Length > 3 )
                         {
                             filename = _args[3];
@@ -226,8 +226,8 @@ namespace WindowsFormsApplication14
                         if (!System.IO.Directory.Exists(strPath))
                             System.IO.Directory.CreateDirectory(strPath);
 
-                        String tempFileName = System.IO.Path.Combine(strPath , filename + ".PDF");
-                        crystalReport1.ExportToDisk(ExportFormatType.PortableDocFormat, tempFileName);
+                        String pdfFileName = System.IO.Path.Combine(strPath , filename + ".PDF");
+                        crystalReport1.ExportToDisk(ExportFormatType.PortableDocFormat, pdfFileName);
 
                         mailTo = _args[2];
                         // With no recipient, the PDF is only exported, and the form stays open
@@ -282,20 +282,20 @@ namespace WindowsFormsApplication14
                                         + "\nmailTo:" + mailTo
                                         + "\nasunto:" + asuntoProg
                                         + "\ncuerpo:" + strAux
-                                        + "\nattach" + tempFileName
+                                        + "\nattach" + pdfFileName
                                         + "\n"
                                         );
 
                                     // The result is not checked. The form closes whether or not
                                     // the send succeeded.
                                     sendMailSMTP(nombreRemitente, emailRemitente, smtpServer, smtpUsuario, smtpPass,
-                                         bUsaSSL, iPuertoSSL, mailTo, asuntoProg, strAux, tempFileName, bUseDefaultCredentials);
+                                         bUsaSSL, iPuertoSSL, mailTo, asuntoProg, strAux, pdfFileName, bUseDefaultCredentials);
                                 }
 
                                 #endregion
                             }
                             else
-                                Process.Start(tempFileName);
+                                Process.Start(pdfFileName);
 
                         // This is the form passed to Application.Run, so closing it ends the
                         // program.
